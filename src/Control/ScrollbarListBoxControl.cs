@@ -684,7 +684,7 @@ namespace ForestFirePreventionGeography.Control
                 UpdateSelectedState();
                 this.Invalidate();
 
-                (e as HandledMouseEventArgs).Handled = true;
+                if (e is HandledMouseEventArgs) (e as HandledMouseEventArgs).Handled = true;
             }
 
             base.OnMouseWheel(e);

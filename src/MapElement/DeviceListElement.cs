@@ -204,6 +204,21 @@ namespace ForestFirePreventionGeography.MapElement
                 }
             }
         }
+        // 选中区域内的设备节点并展开该区域
+        public void SelectNode(string Area, string Device)
+        {
+            ExpandTheNode(Area);
+            for (int i = 0; i < nodes.Length; i++)
+            {
+                if (nodes[i].isChild && nodes[i].area == Area && nodes[i].device == Device)
+                {
+                    this.SelArea = Area;
+                    this.SelDevice = Device;
+                    this.SelRect = nodes[i].nodeRect;
+                    bSelNode = true;
+                }
+            }
+        }
         // 节点鼠标单击通知
         public void NodeMouseClick(Point pt)
         {
