@@ -60,9 +60,7 @@ namespace ForestFirePreventionGeography.Tests
             TestForm.NewWorkFolder();
             using (TestForm form = TestForm.Start())
             {
-                Point centre = new Point(400, 300);
-                form.Wheel(120, centre);
-                form.Wheel(120, centre);
+                form.ZoomToFullSize();
                 DeviceList list = form.Find<DeviceList>();
                 TestForm.Raise(list, "OnMouseClick", TestForm.Mouse(new Point(60, 10)));
                 TestForm.Raise(list, "OnMouseClick", TestForm.Mouse(new Point(60, 45)));

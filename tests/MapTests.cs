@@ -52,9 +52,7 @@ namespace ForestFirePreventionGeography.Tests
             TestForm.NewWorkFolder();
             using (TestForm form = TestForm.Start())
             {
-                Point centre = new Point(400, 300);
-                form.Wheel(120, centre);
-                form.Wheel(120, centre);
+                Point centre = form.ZoomToFullSize();
                 Point before = form.MapLocation;
                 form.Drag(centre, new Point(350, 270));
                 Assert.Equal(new Point(before.X - 50, before.Y - 30), form.MapLocation);
@@ -109,9 +107,7 @@ namespace ForestFirePreventionGeography.Tests
             using (TestForm form = TestForm.Start())
             {
                 HawEyeControl overview = form.Find<HawEyeControl>();
-                Point centre = new Point(400, 300);
-                form.Wheel(120, centre);
-                form.Wheel(120, centre);
+                Point centre = form.ZoomToFullSize();
                 form.Drag(centre, new Point(centre.X - 3000, centre.Y - 3000));
                 Rectangle frame = TestForm.Field<Rectangle>(overview, "rectHawVisual");
                 Assert.InRange(frame.X - -form.MapLocation.X * overview.Width / 2400, -1, 1);

@@ -78,6 +78,15 @@ namespace ForestFirePreventionGeography.Tests
             OnMouseWheel(new MouseEventArgs(MouseButtons.None, 0, at.X, at.Y, delta));
         }
 
+        /// <summary>Turns the wheel up about (400, 300) until the map is at full size.</summary>
+        public Point ZoomToFullSize()
+        {
+            Point centre = new Point(400, 300);
+            for (int level = 1; level < MaxTimes; level++)
+                Wheel(120, centre);
+            return centre;
+        }
+
         public void ClickMap(Point at)
         {
             Raise(this, "OnMouseClick", Mouse(at));
