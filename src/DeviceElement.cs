@@ -188,11 +188,6 @@ namespace ForestFirePreventionGeography
             this.area = area;
             this.device = device;
 
-            // Runs before high is reloaded from the video control, so the radius comes from the
-            // default 500, not the device's real height. With MapScale 10 it gives 150. It also
-            // divides by zero if MapScale is 0.
-            _MaxRadius = (int)(high * 3 / this.parent.MapScale);
-
             this.parent.MouseClick += MouseClick;
 
             video = new VideoControl(parent);
@@ -203,6 +198,9 @@ namespace ForestFirePreventionGeography
             // fractional coordinates are lost.
             location = new Point(Convert.ToInt32(video.Longitude), Convert.ToInt32(video.Latitude));
             high = video.High;
+            // The radius comes from the device's real height. With high 500 and MapScale 12.658
+            // it gives 118. It divides by zero if MapScale is 0.
+            _MaxRadius = (int)(high * 3 / this.parent.MapScale);
 
             user = new UserTest(parent);
             // Init takes latitude first and then longitude, so Y is passed before X here.
@@ -269,9 +267,11 @@ namespace ForestFirePreventionGeography
             // drawn circle has radius 75.
             float RAdius = _MaxRadius * parent.Times;
             RectangleF rect = new RectangleF(pt.X - RAdius, pt.Y - RAdius, RAdius * 2, RAdius * 2);
-            G.FillEllipse(new SolidBrush(Color.FromArgb(100, Color.Yellow)), rect);
+            using (SolidBrush brush = new SolidBrush(Color.FromArgb(100, Color.Yellow)))
+                G.FillEllipse(brush, rect);
 
-            G.DrawEllipse(new Pen(Color.Lime, 2), rect);
+            using (Pen pen = new Pen(Color.Lime, 2))
+                G.DrawEllipse(pen, rect);
 
             Rectangle rectClent = new Rectangle(pt.X - 5, pt.Y - 5, 10, 10);
             G.FillEllipse(Brushes.Lime, rectClent);
@@ -281,7 +281,8 @@ namespace ForestFirePreventionGeography
             rectClient = new RectangleF(pt.X - RAdius, pt.Y - RAdius, (2 * RAdius), (2 * RAdius));
             if (deviceState.BSelected(Area, Device))
             {
-                G.FillEllipse(new SolidBrush(Color.FromArgb(100, Color.Lime)), rectClient);
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb(100, Color.Lime)))
+                    G.FillEllipse(brush, rectClient);
             }
 
             // Zoom is fixed at 3 here, not the Zoom property, and the height is converted to map
@@ -289,8 +290,9 @@ namespace ForestFirePreventionGeography
             DrawVideoRegion(G, pt, high / parent.MapScale, videoHorizon, videoVertical, 3, parent.Times, Color.FromArgb(100, Color.Blue), Color.FromArgb(200, Color.Red));
 
             string showName = this.Area + " " + this.Device;
-           // A new Font is made on every paint so the label grows with the map scale. With Times
-           // 0.1 this is 1.5 points.
+           // A new Font is made on every paint so the label grows with the map scale, and the last
+           // one is released. With Times 0.1 this is 1.5 points.
+           centerFont.Dispose();
            centerFont = new Font("宋体", 1.5f * (parent.Times*10), FontStyle.Bold);
             SizeF size = G.MeasureString(showName, centerFont);
             G.DrawString(showName, centerFont, Brushes.Black, pt.X - (int)(size.Width / 2),pt.Y - 2 );
@@ -358,7 +360,8 @@ namespace ForestFirePreventionGeography
             RectangleF rect = new RectangleF(point.X - R1 * times, point.Y - R1 * times, R1 * 2 * times, R1 * 2 * times);
 
 
-            G.DrawEllipse(new Pen(colorDraw, 2), rect);
+            Pen pen = new Pen(colorDraw, 2);
+            G.DrawEllipse(pen, rect);
 
             GraphicsPath path1 = new GraphicsPath();
 
@@ -367,13 +370,16 @@ namespace ForestFirePreventionGeography
             path1.AddArc(rect, angleXLeft, width * 2);
 
             RectangleF rect1 = new RectangleF(point.X - R2 * times, point.Y - R2 * times, R2 * 2 * times, R2 * 2 * times);
-            G.DrawEllipse(new Pen(colorDraw, 2), rect1);
+            G.DrawEllipse(pen, rect1);
 
             // The outer arc is traced backwards, so the two arcs join into one closed ring-sector
             // outline.
             path1.AddArc(rect1, angleXRight, -width * 2);
             path1.CloseAllFigures();
-            G.FillPath(new SolidBrush(colorFill), path1);
+            using (SolidBrush brush = new SolidBrush(colorFill))
+                G.FillPath(brush, path1);
+            pen.Dispose();
+            path1.Dispose();
             #endregion
         }
 
@@ -387,9 +393,7 @@ namespace ForestFirePreventionGeography
         {
             try
             {
-                // Sets the video visible instead of hiding it; the user panel is the one hidden
-                // below.
-                video.Visible = true;
+                video.Visible = false;
                 if (video.IsOpened)
                 {
                     //进行关闭

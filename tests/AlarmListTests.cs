@@ -51,12 +51,29 @@ namespace ForestFirePreventionGeography.Tests
                 Assert.All(items, item => Assert.True(list.ItemExisted(item)));
                 Assert.False(list.ItemExisted(new EventArgsAlarmGroupInfo(1, items[0].AlarmOperate)));
 
+                // Fewer rows than a page: a drag in the empty scroll bar scrolls nothing.
+                TestForm.Raise(list, "OnMouseDown", TestForm.Mouse(new Point(150, 100)));
+                TestForm.Raise(list, "OnMouseMove", TestForm.Mouse(new Point(150, 120)));
+                TestForm.Raise(list, "OnMouseUp", TestForm.Mouse(new Point(150, 120)));
+                Assert.Equal(0, First(list));
+
                 list.DeleteItem(items[2]);
                 Assert.False(list.ItemExisted(items[2]));
                 Assert.True(list.ItemExisted(items[0]) && list.ItemExisted(items[3]) && list.ItemExisted(items[4]));
 
+                // A group that is not listed removes nothing; one listed twice goes twice.
+                EventArgsAlarmGroupInfo absent = new EventArgsAlarmGroupInfo(99, AlarmOperate.ALARM_OPERATE_NONE);
+                list.DeleteItem(absent);
+                Assert.True(list.ItemExisted(items[4]));
+                list.AddItem(new EventArgsAlarmGroupInfo(1, AlarmOperate.ALARM_OPERATE_OTHERS));
+                list.DeleteItem(items[0]);
+                Assert.Equal(3, TestForm.Field<int>(list, "nCount"));
+
                 list.ClearItems();
                 Assert.False(list.ItemExisted(items[0]));
+                list.AddItem(items[0]);
+                list.DeleteItem(absent);
+                Assert.True(list.ItemExisted(items[0]));
             }
         }
 
@@ -88,6 +105,12 @@ namespace ForestFirePreventionGeography.Tests
                 Assert.Equal(23, First(list));
                 Click(list, 150, 5);
                 Assert.Equal(22, First(list));
+
+                // Cleared, the list starts again at its first row.
+                list.ClearItems();
+                list.AddItem(items[0]);
+                TestForm.Raise(list, "OnMouseDown", TestForm.Mouse(new Point(50, 5)));
+                Assert.Same(items[0], list.FocusItem);
             }
         }
 
@@ -109,6 +132,13 @@ namespace ForestFirePreventionGeography.Tests
             {
                 EventArgsAlarmGroupInfo[] items;
                 ScrollbarListBoxControl list = Shown(form, 40, out items);
+                // A new size gives new rows: x 90 lies in the scroll bar of a 100 wide list.
+                list.SetControlInfo(Point.Empty, new Size(100, 120));
+                foreach (EventArgsAlarmGroupInfo item in items)
+                    list.AddItem(item);
+                TestForm.Raise(list, "OnMouseDown", TestForm.Mouse(new Point(90, 50)));
+                Assert.False(list.bFocusItem);
+
                 Point row2 = new Point(50, 2 * 12 + 5);
                 TestForm.Raise(list, "OnMouseDown", TestForm.Mouse(row2));
                 TestForm.Raise(list, "OnMouseDoubleClick", TestForm.Mouse(row2));

@@ -51,6 +51,11 @@ namespace ForestFirePreventionGeography.Tests
                 Bitmap list = TestForm.Snapshot(form.Find<DeviceList>());
                 Assert.Equal(Color.DarkGray.ToArgb(), list.GetPixel(115, 70).ToArgb());
                 Assert.NotEqual(Color.DarkGray.ToArgb(), list.GetPixel(115, 50).ToArgb());
+
+                // 摄像机2 stands 600 m high: its circle reaches 47 pixels, not a 500 m camera's 39.
+                Point higher = form.MapToClient(Place("摄像机2"));
+                form.ClickMap(new Point(higher.X + 44, higher.Y));
+                Assert.True(Highlighted(form, higher, 25));
             }
         }
 
@@ -105,6 +110,12 @@ namespace ForestFirePreventionGeography.Tests
                 Assert.InRange(panel.Top - stood.Y, -2, 2);
 
                 stood = panel.Location;
+                TestForm.Raise(panel, "OnMouseDown", TestForm.Mouse(new Point(20, 20)));
+                TestForm.Raise(panel, "OnMouseMove", TestForm.Mouse(new Point(10, 30)));
+                TestForm.Raise(panel, "OnMouseUp", TestForm.Mouse(new Point(10, 30)));
+                Assert.Equal(new Point(stood.X - 10, stood.Y + 10), panel.Location);
+
+                stood = panel.Location;
                 form.Drag(new Point(400, 300), new Point(360, 270));
                 Assert.Equal(new Point(stood.X - 40, stood.Y - 30), panel.Location);
 
@@ -113,6 +124,27 @@ namespace ForestFirePreventionGeography.Tests
                 Point now = form.ClientToMap(new Point(panel.Left + panel.Width / 2, panel.Top + panel.Height / 2));
                 Assert.InRange(now.X - held.X, -3, 3);
                 Assert.InRange(now.Y - held.Y, -3, 3);
+
+                TestForm.Raise(panel, "OnMouseClick", TestForm.Mouse(new Point(panel.Width - 4, 4)));
+                panel.OpenVideo(form.Times, camera, 10, Point.Empty, true);
+                Assert.True(panel.Visible);
+            }
+        }
+
+        [Fact]
+        public void APanelAboveItsCameraHasItsWedgeUnderItsBottomEdge()
+        {
+            TestForm.NewWorkFolder();
+            using (TestForm form = TestForm.Start())
+            {
+                Point camera = form.MapToClient(Place("摄像机4"));
+                form.OpenDevice(null, new DeviceInfoArgs("西山", "摄像机4"));
+                UserTest panel = OpenPanel(form);
+                panel.Location = new Point(camera.X - panel.Width / 2, camera.Y - 100 - panel.Height);
+                Bitmap drawn = TestForm.Snapshot(form);
+                System.Func<Color, bool> wedge = c => c.G > 200 && c.R < 150;
+                Assert.True(wedge(drawn.GetPixel(camera.X, panel.Bottom + 3)));
+                Assert.False(wedge(drawn.GetPixel(camera.X, panel.Bottom - 3)));
             }
         }
 
@@ -125,8 +157,11 @@ namespace ForestFirePreventionGeography.Tests
             form.OpenDevice(null, new DeviceInfoArgs("西山", "摄像机4"));
             UserTest[] panels = form.Controls.OfType<UserTest>().ToArray();
             Assert.Equal(2, panels.Count(p => p.Visible));
+            bool videoShown = true;
+            form.Closing += delegate { videoShown = form.Controls.OfType<VideoControl>().Any(v => v.Visible); };
             form.Close();
             Assert.All(panels, p => Assert.False(p.Visible));
+            Assert.False(videoShown);
         }
 
         [Fact]

@@ -122,7 +122,14 @@ namespace ForestFirePreventionGeography.Tests
                 Point before = form.MapLocation;
                 Point grip = new Point(frame.X + 5, frame.Y + 5);
                 TestForm.Raise(overview, "OnMouseDown", TestForm.Mouse(grip));
+                // The frame is repainted at once while it is dragged, and the click that ends the
+                // drag does not move it again.
+                TestForm.Pump();
+                int paints = 0;
+                overview.Paint += delegate { paints++; };
                 TestForm.Raise(overview, "OnMouseMove", TestForm.Mouse(new Point(grip.X + 10, grip.Y + 10)));
+                Assert.True(paints > 0);
+                TestForm.Raise(overview, "OnMouseClick", TestForm.Mouse(new Point(grip.X + 10, grip.Y + 10)));
                 TestForm.Raise(overview, "OnMouseUp", TestForm.Mouse(new Point(grip.X + 10, grip.Y + 10)));
                 Assert.InRange(before.X - form.MapLocation.X, 95, 135);
                 Assert.InRange(before.Y - form.MapLocation.Y, 75, 105);

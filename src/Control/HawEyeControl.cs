@@ -18,6 +18,8 @@ namespace ForestFirePreventionGeography.Control
         Size mapSize;
         Dictionary<string, Dictionary<string, Point>> mapPtDevices = new Dictionary<string, Dictionary<string, Point>>();
         bool isMouseDown = false;
+        // 拖动过, 松开时的单击不再移动
+        bool isDragged = false;
         Point ptDown = new Point();
         // 鹰眼控制地图上的点
         Point ptCurSel = new Point();
@@ -76,6 +78,7 @@ namespace ForestFirePreventionGeography.Control
             base.OnMouseDown(e);
 
             ptDown = e.Location;
+            isDragged = false;
             if (rectHawVisual.Contains(ptDown))
                 isMouseDown = true;
         }
@@ -91,6 +94,8 @@ namespace ForestFirePreventionGeography.Control
                 // event, not since the press.
                 dX = ptMove.X - ptDown.X;
                 dY = ptMove.Y - ptDown.Y;
+                if (dX != 0 || dY != 0)
+                    isDragged = true;
 
                 // Keeps the frame between 1 and Width-2. A step past an edge snaps the frame to
                 // that edge instead of moving it partway.
@@ -121,6 +126,9 @@ namespace ForestFirePreventionGeography.Control
         protected override void OnMouseClick(MouseEventArgs e)
         {
             base.OnMouseClick(e);
+            // The click that ends a drag of the frame leaves the frame where it was dragged.
+            if (isDragged)
+                return;
 
             Point ptClick = e.Location;
             int iHalfWidth = rectHawVisual.Width / 2;
@@ -143,7 +151,8 @@ namespace ForestFirePreventionGeography.Control
         // 更新地图
         private void UpdateMap()
         {
-            // Repaints the frame before the large map moves.
+            // Repaints the frame at its new place before the large map moves.
+            Invalidate();
             Update();
             // The frame centre as a fraction of the control. For example, X=50 and Width=40 in a
             // 200 wide control give (50+20)/200 = 0.35. parent_frm is set only by InitHawEye, so

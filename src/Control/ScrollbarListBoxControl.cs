@@ -222,6 +222,9 @@ namespace ForestFirePreventionGeography.Control
             public void MoveScroll(int nIncreY)
             {
                 int nY = nIncreY + scroll.Y;
+                // Past the top limit, the box is pinned to the up arrow and the first row is
+                // reported.
+                nY = Math.Max(nY, arrowUp.Y + arrowUp.Height);
                 if (nY < arrowDown.Y - scroll.Height && nY >= arrowUp.Y + arrowUp.Height)
                 {
                     scroll.Y = nY;
@@ -531,6 +534,7 @@ namespace ForestFirePreventionGeography.Control
             Graphics g = e.Graphics;
             Brush brushFore = new SolidBrush(this.BackColor);
             g.FillRectangle(brushFore, this.ClientRectangle);
+            brushFore.Dispose();
 
             //first draw selected item
             if (bSelected && this.bSelShow)
@@ -554,6 +558,7 @@ namespace ForestFirePreventionGeography.Control
                 // its measured width.
                 g.DrawString(strOperator, font, Brushes.Green, clientRect[i].X + sizeOp.Width + 2, clientRect[i].Y);
                 g.DrawString(items[i].ToString(), font, Brushes.Black, clientRect[i].Location);
+                font.Dispose();
             }
 
 
@@ -635,10 +640,19 @@ namespace ForestFirePreventionGeography.Control
                 HatchBrush brushThrumbState = new HatchBrush(HatchStyle.LightHorizontal
                     , Color.FromArgb(200, Color.PaleTurquoise)
                     , Color.FromArgb(100, Color.Blue));
-                // The grip fill is drawn after the drag-state fill, so it always paints on top.
+                // The drag-state fill replaces the grip fill while the box is dragged.
                 if (this.bMouseDown)
                     g.FillRectangle(brushThrumbState, scrollBar.Thrumb);
-                g.FillRectangle(brushThrumb, scrollBar.Thrumb);
+                else
+                    g.FillRectangle(brushThrumb, scrollBar.Thrumb);
+
+                brushClient.Dispose();
+                brushScroll.Dispose();
+                brushSelected.Dispose();
+                brushArrow.Dispose();
+                penScroll.Dispose();
+                brushThrumb.Dispose();
+                brushThrumbState.Dispose();
             }
         }
         #endregion
@@ -793,15 +807,18 @@ namespace ForestFirePreventionGeography.Control
                 {
                     this.bSelected = true;
                     this.bSelShow = true;
+                    // A double-click chose the old row, not this one.
+                    if (nFocusIndex != i)
+                        this.bDoubleClickItem = false;
                     nFocusIndex = i;
                     break;
                 }
             }
 
             Rectangle rcScroll = scrollBar.Scroll;
-            // A press on the box starts a drag. A press on an arrow starts auto-repeat, timed from
-            // now.
-            if (rcScroll.Contains(e.Location))
+            // A press on the box starts a drag, as long as there are more items than fit on one
+            // page. A press on an arrow starts auto-repeat, timed from now.
+            if (nCount > nShowCount && rcScroll.Contains(e.Location))
             {
                 ptDown = e.Location;
                 this.bMouseDown = true;
@@ -956,15 +973,15 @@ namespace ForestFirePreventionGeography.Control
         #endregion
         #region "Public methods"
         /// <summary>
-        /// Removes every item whose GroupID matches the given group, then lowers the count by
-        /// exactly one. The item and all stored items must be alarm groups.
+        /// Removes every item whose GroupID matches the given group, and the count becomes the
+        /// number of items left. The item and all stored items must be alarm groups.
         /// </summary>
         public void DeleteItem(object item)
         {
             int nCountTmp = nCount;
             nCountTmp--;
             // When the last item goes, the store is left as it is and only the count is cleared.
-            if (nCountTmp == 0)
+            if (nCountTmp == 0 && ItemExisted(item))
             {
                 //No need to create new collection
                 this.nCount = 0;
@@ -987,7 +1004,7 @@ namespace ForestFirePreventionGeography.Control
                 }
                 items = items_tmp;
                 this.bSelected = false;
-                this.nCount = nCountTmp;
+                this.nCount = n;
                 UpdateData();
                 clientRect.ModifyRect(nFirstIndex);
             }
@@ -1028,8 +1045,10 @@ namespace ForestFirePreventionGeography.Control
         public void ClearItems()
         {            
             this.nCount = 0;
+            this.nFirstIndex = 0;
             this.bSelected = false;
             UpdateData();            
+            scrollBar.SetScrollBarPosition(nFirstIndex);
             this.Invalidate();
         }
         /// <summary>
@@ -1041,7 +1060,9 @@ namespace ForestFirePreventionGeography.Control
             this.Location = location;
             this.Size = size;            
             this.nCount = 0;
+            this.nFirstIndex = 0;
             UpdateData();
+            clientRect = new ClientRect(nTotalCount, nShowCount, new Point(1, 0), this.Width - SCROLL_WIDTH - 2, ItemHeight);
 
             //clScrollBar                              
             scrollBar = new clScrollBar(nCount, 1, nShowCount, new Point(this.Width - SCROLL_WIDTH, 0), new Size(SCROLL_WIDTH, this.Height));

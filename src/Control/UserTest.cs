@@ -168,16 +168,6 @@ namespace ForestFirePreventionGeography.Control
             this.rectVideo.Size = this.Size;
             this.curMouse = e.Location;
             this.curMouse = e.Location;
-            // Always true at this point, so a press only snaps rectVideo to the current location
-            // and clears isMouseDown; OnMouseMove then never drags.
-            if (this.isMouseDown)
-            {
-                this.Location = this.rectVideo.Location;
-                this.rectVideo.Location = this.Location;
-                this.isMouseDown = false;
-                this.frmParent.Invalidate();
-            }
-            this.isMouseDown = false;
         }
 
         protected override void OnMouseMove(MouseEventArgs e)
@@ -205,6 +195,14 @@ namespace ForestFirePreventionGeography.Control
         protected override void OnMouseUp(MouseEventArgs e)
         {
             base.OnMouseUp(e);
+            // The panel moves to where its outline was dragged.
+            if (this.isMouseDown)
+            {
+                this.Location = this.rectVideo.Location;
+                this.rectVideo.Location = this.Location;
+                this.isMouseDown = false;
+                this.frmParent.Invalidate();
+            }
             this.isMouseDown = false;
         }
 
@@ -294,7 +292,8 @@ namespace ForestFirePreventionGeography.Control
 
 
                 System.Drawing.Color color_ = Color.FromArgb(170, Color.Lime);
-                g.FillPolygon(new SolidBrush(color_), ts);
+                using (SolidBrush brush = new SolidBrush(color_))
+                    g.FillPolygon(brush, ts);
             }
         }
         /// <summary>
@@ -335,7 +334,7 @@ namespace ForestFirePreventionGeography.Control
             {
                 res = 6;
             }
-            else if (rbPt.Y <= srcPt.Y && rbPt.X >= srcPt.X && rbPt.Y <= srcPt.X + videoSize.Width)
+            else if (rbPt.Y <= srcPt.Y && rbPt.X >= srcPt.X && rbPt.X <= srcPt.X + videoSize.Width)
             {
                 res = 7;
             }
@@ -388,6 +387,7 @@ namespace ForestFirePreventionGeography.Control
             this.Location = ptShow;
             UpdateData();
             Invalidate();
+            this.Visible = true;
             bExisted = true;
         }
 
