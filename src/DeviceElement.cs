@@ -297,15 +297,10 @@ namespace ForestFirePreventionGeography
             SizeF size = G.MeasureString(showName, centerFont);
             G.DrawString(showName, centerFont, Brushes.Black, pt.X - (int)(size.Width / 2),pt.Y - 2 );
 
-            Point ptt = parent.MapToClient(location);
-
-            float RR = _MaxRadius * parent.Times;
-            RectangleF rectt = new RectangleF(ptt.X - RR, ptt.Y - RR, RR * 2, RR * 2);
-
-            int videoX = (int)(RR) / 2;
+            int videoX = (int)RAdius / 2;
             // The button is a square half the radius wide, sitting just above the top-left corner
             // of the coverage circle's bounds.
-            rectOpenVideoBtn = new Rectangle((int)rectt.X, (int)rectt.Y - videoX, videoX, videoX);
+            rectOpenVideoBtn = new Rectangle((int)rect.X, (int)rect.Y - videoX, videoX, videoX);
             G.FillRectangle(Brushes.Blue, rectOpenVideoBtn);
         }
 

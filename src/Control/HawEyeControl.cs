@@ -157,8 +157,8 @@ namespace ForestFirePreventionGeography.Control
             // The frame centre as a fraction of the control. For example, X=50 and Width=40 in a
             // 200 wide control give (50+20)/200 = 0.35. parent_frm is set only by InitHawEye, so
             // it must run before the user drags or clicks.
-            float xScale = (float)(rectHawVisual.X + rectHawVisual.Width / 2f) / this.Width;
-            float yScale = (float)(rectHawVisual.Y + rectHawVisual.Height / 2f) / this.Height;
+            float xScale = (rectHawVisual.X + rectHawVisual.Width / 2f) / this.Width;
+            float yScale = (rectHawVisual.Y + rectHawVisual.Height / 2f) / this.Height;
             parent_frm.MoveMapForHawEye(xScale, yScale);
         }
         // 初始化鹰眼地图及其数据
@@ -168,7 +168,7 @@ namespace ForestFirePreventionGeography.Control
             this.miniMap = miniMap;
             this.mapSize = mapSize;
             Dictionary<string, Point> tmpAreaDevicePt;
-            Point ptTmp = new Point();
+            Point ptTmp;
             foreach (var devices in devicesPt)
             {
                 tmpAreaDevicePt = new Dictionary<string, Point>();
@@ -181,8 +181,8 @@ namespace ForestFirePreventionGeography.Control
                     // Scales map coordinates to control pixels using the control's size at this
                     // moment. For example, X=1500 on a 3000 wide map in a 200 wide control gives
                     // 100. Call this after the control has its final size.
-                    ptTmp.X = (int)((float)dev.Value.X / (float)mapSize.Width * this.Width);
-                    ptTmp.Y = (int)((float)dev.Value.Y / (float)mapSize.Height * this.Height);
+                    ptTmp.X = (int)((float)dev.Value.X / mapSize.Width * this.Width);
+                    ptTmp.Y = (int)((float)dev.Value.Y / mapSize.Height * this.Height);
                     tmpAreaDevicePt.Add(dev.Key, ptTmp);
                 }
             }
@@ -197,12 +197,12 @@ namespace ForestFirePreventionGeography.Control
             // A 4000 wide map showing 800 from X=1000 in a 200 wide control gives a frame at X=50,
             // 40 wide. A zero width or height in rectSrcMap yields infinity or NaN rather than an
             // exception.
-            float xRateW = (float)rectVisual.Width / (float)rectSrcMap.Width;
-            float yRateH = (float)rectVisual.Height / (float)rectSrcMap.Height;
+            float xRateW = (float)rectVisual.Width / rectSrcMap.Width;
+            float yRateH = (float)rectVisual.Height / rectSrcMap.Height;
 
             // 计算偏移量
-            float xOffset = (float)rectVisual.X / (float)rectSrcMap.Width;
-            float yOffset = (float)rectVisual.Y / (float)rectSrcMap.Height;
+            float xOffset = (float)rectVisual.X / rectSrcMap.Width;
+            float yOffset = (float)rectVisual.Y / rectSrcMap.Height;
             rectHawVisual.Location = new Point((int)(xOffset * this.Size.Width), (int)(yOffset * this.Size.Height));
             rectHawVisual.Size = new Size((int)(xRateW * this.Size.Width), (int)(yRateH * this.Size.Height));
             // Trims the frame where it runs past the right or bottom edge, leaving a 2 pixel

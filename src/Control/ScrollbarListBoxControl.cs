@@ -176,7 +176,7 @@ namespace ForestFirePreventionGeography.Control
                 // fMoveCell is the pixels the box moves per row scrolled. With the numbers above
                 // it is (174 - 87) / (34 - 17), about 5.1.
                 fMoveCell = rect.Height - 2 * ARROW_HEIGHT - scroll.Height;
-                fMoveCell /= (float)(max - nShowCount);
+                fMoveCell /= max - nShowCount;
                 //thrumb
                 //arrow
                 this.arrowDown = new Rectangle();
@@ -207,7 +207,7 @@ namespace ForestFirePreventionGeography.Control
                 this.maximum = max;
                 scroll.Height = (int)((float)((rect.Height - 2 * ARROW_HEIGHT) * nShowCount) / max);
                 fMoveCell = rect.Height - 2 * ARROW_HEIGHT - scroll.Height;
-                fMoveCell /= (float)(max - nShowCount);
+                fMoveCell /= max - nShowCount;
 
 
                 //thrumb
@@ -551,12 +551,11 @@ namespace ForestFirePreventionGeography.Control
                     break;
                 string strOperator = GetOperatorType(info.AlarmOperate);
                 Font font = new Font("宋体", 8, FontStyle.Regular);
-                SizeF sizeOp = g.MeasureString(items[i].ToString(), font);
-                SizeF sizeGroupId = g.MeasureString(strOperator, font);
+                SizeF sizeItem = g.MeasureString(items[i].ToString(), font);
 
                 // The operator label is drawn just to the right of the item text, 2 pixels past
                 // its measured width.
-                g.DrawString(strOperator, font, Brushes.Green, clientRect[i].X + sizeOp.Width + 2, clientRect[i].Y);
+                g.DrawString(strOperator, font, Brushes.Green, clientRect[i].X + sizeItem.Width + 2, clientRect[i].Y);
                 g.DrawString(items[i].ToString(), font, Brushes.Black, clientRect[i].Location);
                 font.Dispose();
             }

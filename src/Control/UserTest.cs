@@ -155,10 +155,7 @@ namespace ForestFirePreventionGeography.Control
 
         private Point GetSrcPos()
         {
-            Point p;
-            p = new Point();
-            p = frmParent.MapToClient(new Point(Convert.ToInt32(Longitude), Convert.ToInt32(Latitude)));
-            return p;
+            return frmParent.MapToClient(new Point(Longitude, Latitude));
         }
         protected override void OnMouseDown(MouseEventArgs e)
         {
@@ -166,7 +163,6 @@ namespace ForestFirePreventionGeography.Control
             this.isMouseDown = true;
             this.rectVideo.Location = this.Location;
             this.rectVideo.Size = this.Size;
-            this.curMouse = e.Location;
             this.curMouse = e.Location;
         }
 
@@ -213,13 +209,9 @@ namespace ForestFirePreventionGeography.Control
         /// <param name="e"></param>
         void frmParent_MouseMove(object sender, MouseEventArgs e)
         {
-            int x = 0;
-            int y = 0;
             // Uses the form's current pan offset for every mouse move on the form, so the panel
             // follows panning.
-            x = frmParent.OffPoint.X;
-            y = frmParent.OffPoint.Y;
-            MovePosition(x, y);
+            MovePosition(frmParent.OffPoint.X, frmParent.OffPoint.Y);
         }
         void frmParent_Paint(object sender, PaintEventArgs e)
         {
@@ -232,7 +224,7 @@ namespace ForestFirePreventionGeography.Control
             }
             if (this.Visible == true)
             {
-                Point SrcP = frmParent.MapToClient(new Point(Convert.ToInt32(Longitude), Convert.ToInt32(Latitude)));
+                Point SrcP = frmParent.MapToClient(new Point(Longitude, Latitude));
 
                 Point ltPt = new Point();//左上
                 Point lbPt = new Point();//左下
@@ -291,8 +283,7 @@ namespace ForestFirePreventionGeography.Control
                          };
 
 
-                System.Drawing.Color color_ = Color.FromArgb(170, Color.Lime);
-                using (SolidBrush brush = new SolidBrush(color_))
+                using (SolidBrush brush = new SolidBrush(Color.FromArgb(170, Color.Lime)))
                     g.FillPolygon(brush, ts);
             }
         }

@@ -103,7 +103,6 @@ namespace ForestFirePreventionGeography.MapElement
         private void InitData()
         {
             int iNodeArea = 0;
-            int iNodeChild = 0;
             int iAllCount = 0;
             foreach (var dev in devices)
             {
@@ -144,7 +143,6 @@ namespace ForestFirePreventionGeography.MapElement
                     nodes[iAllCount].device = device;
                     nodes[iAllCount].IsVisible = false;
                     iAllCount++;
-                    iNodeChild++;
                 }
             }
         }
