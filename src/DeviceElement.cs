@@ -252,8 +252,8 @@ namespace ForestFirePreventionGeography
             if (!deviceState.BSelected(Area, Device))
             {
                 deviceState.SetSelInfo(Area, Device);
-                FormMain test = this.parent as FormMain;
-                if(test!=null)test.SetCurDeviceInfoForMapSel(Area, device);
+                FormMain formMain = this.parent as FormMain;
+                if(formMain!=null)formMain.SetCurDeviceInfoForMapSel(Area, device);
             }
         }
 
@@ -265,20 +265,20 @@ namespace ForestFirePreventionGeography
 
             // Scales the map-unit radius to screen pixels. With a radius of 150 and Times 0.5, the
             // drawn circle has radius 75.
-            float RAdius = _MaxRadius * parent.Times;
-            RectangleF rect = new RectangleF(pt.X - RAdius, pt.Y - RAdius, RAdius * 2, RAdius * 2);
+            float radius = _MaxRadius * parent.Times;
+            RectangleF rect = new RectangleF(pt.X - radius, pt.Y - radius, radius * 2, radius * 2);
             using (SolidBrush brush = new SolidBrush(Color.FromArgb(100, Color.Yellow)))
                 G.FillEllipse(brush, rect);
 
             using (Pen pen = new Pen(Color.Lime, 2))
                 G.DrawEllipse(pen, rect);
 
-            Rectangle rectClent = new Rectangle(pt.X - 5, pt.Y - 5, 10, 10);
-            G.FillEllipse(Brushes.Lime, rectClent);
+            Rectangle rectCenter = new Rectangle(pt.X - 5, pt.Y - 5, 10, 10);
+            G.FillEllipse(Brushes.Lime, rectCenter);
 
 
             // Saved so MouseClick can hit-test against the same square that was last painted.
-            rectClient = new RectangleF(pt.X - RAdius, pt.Y - RAdius, (2 * RAdius), (2 * RAdius));
+            rectClient = new RectangleF(pt.X - radius, pt.Y - radius, (2 * radius), (2 * radius));
             if (deviceState.BSelected(Area, Device))
             {
                 using (SolidBrush brush = new SolidBrush(Color.FromArgb(100, Color.Lime)))
@@ -297,10 +297,10 @@ namespace ForestFirePreventionGeography
             SizeF size = G.MeasureString(showName, centerFont);
             G.DrawString(showName, centerFont, Brushes.Black, pt.X - (int)(size.Width / 2),pt.Y - 2 );
 
-            int videoX = (int)RAdius / 2;
+            int btnSide = (int)radius / 2;
             // The button is a square half the radius wide, sitting just above the top-left corner
             // of the coverage circle's bounds.
-            rectOpenVideoBtn = new Rectangle((int)rect.X, (int)rect.Y - videoX, videoX, videoX);
+            rectOpenVideoBtn = new Rectangle((int)rect.X, (int)rect.Y - btnSide, btnSide, btnSide);
             G.FillRectangle(Brushes.Blue, rectOpenVideoBtn);
         }
 

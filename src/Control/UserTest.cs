@@ -226,65 +226,63 @@ namespace ForestFirePreventionGeography.Control
             {
                 Point SrcP = frmParent.MapToClient(new Point(Longitude, Latitude));
 
-                Point ltPt = new Point();//左上
-                Point lbPt = new Point();//左下
+                Point wedgeA = new Point();
+                Point wedgeB = new Point();
                 int width = this.Width;
                 int height = this.Height;
-                Point ptOld = this.Location;
-                // The names do not match the positions. rtPt is really bottom-left and rbPt is
-                // top-right; they are passed on in GetVideoDirection's parameter order.
-                Point rtPt = new Point(ptOld.X, ptOld.Y + height);//右上
-                Point rbPt = new Point(ptOld.X + width, ptOld.Y);//右下
-                Point rRealBoom = new Point(ptOld.X + width, ptOld.Y + height);
+                Point ltPt = this.Location;//左上
+                Point lbPt = new Point(ltPt.X, ltPt.Y + height);//左下
+                Point rtPt = new Point(ltPt.X + width, ltPt.Y);//右上
+                Point rbPt = new Point(ltPt.X + width, ltPt.Y + height);//右下
 
 
                 // The case picks which two panel corners the wedge from the camera point uses.
                 // Unmatched layouts fall back to 0.
-                switch (GetVideoDirection(ptOld, rtPt, rbPt, rRealBoom, SrcP, Size))
+                switch (GetVideoDirection(ltPt, lbPt, rtPt, rbPt, SrcP, Size))
                 {
                     case 0:
-                        ltPt = rbPt;
-                        lbPt = rtPt;
+                        wedgeA = rtPt;
+                        wedgeB = lbPt;
                         break;
                     case 1:
-                        ltPt = rbPt;
-                        lbPt = rRealBoom;
+                        wedgeA = rtPt;
+                        wedgeB = rbPt;
                         break;
                     case 2:
-                        ltPt = ptOld;
-                        lbPt = rRealBoom;
+                        wedgeA = ltPt;
+                        wedgeB = rbPt;
                         break;
                     case 3:
-                        ltPt = ptOld;
-                        lbPt = rbPt;
+                        wedgeA = ltPt;
+                        wedgeB = rtPt;
                         break;
                     case 4:
-                        ltPt = rbPt;
-                        lbPt = rtPt;
+                        wedgeA = rtPt;
+                        wedgeB = lbPt;
                         break;
                     case 5:
-                        ltPt = ptOld;
-                        lbPt = rtPt;
+                        wedgeA = ltPt;
+                        wedgeB = lbPt;
                         break;
                     case 6:
-                        ltPt = ptOld;
-                        lbPt = rRealBoom;
+                        wedgeA = ltPt;
+                        wedgeB = rbPt;
                         break;
                     case 7:
-                        ltPt = rRealBoom;
-                        lbPt = rtPt;
+                        wedgeA = rbPt;
+                        wedgeB = lbPt;
                         break;
                     default:
                         break;
                 }
-                Point[] ts = {  SrcP,
-                             ltPt,
-                             lbPt
+                Point[] wedge = {  SrcP,
+                             wedgeA,
+                             wedgeB
                          };
 
 
                 using (SolidBrush brush = new SolidBrush(Color.FromArgb(170, Color.Lime)))
-                    g.FillPolygon(brush, ts);
+                    g.FillPolygon(brush, wedge);
             }
         }
         /// <summary>
