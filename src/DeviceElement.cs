@@ -278,7 +278,7 @@ namespace ForestFirePreventionGeography
 
 
             // Saved so MouseClick can hit-test against the same square that was last painted.
-            rectClient = new RectangleF(pt.X - radius, pt.Y - radius, (2 * radius), (2 * radius));
+            rectClient = rect;
             if (deviceState.BSelected(Area, Device))
             {
                 using (SolidBrush brush = new SolidBrush(Color.FromArgb(100, Color.Lime)))
